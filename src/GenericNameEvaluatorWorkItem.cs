@@ -151,9 +151,8 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
             {
                 // Dispose
                 dataReaderForGN.DisposeProvider();
-                // The field is not cleared, so later events still reach the disposed adapter. The
-                // IsActive and RefreshRate setters would then hit a null provider.
                 base.Parent.Services.Remove<IGenericNameDataAdapter>();
+                dataReaderForGN = null;
             }
         }
 

@@ -1,7 +1,9 @@
 // Stand-in for the Composite UI Application Block (Microsoft.Practices.CompositeUI): only the
-// members that this component calls.
+// members that this component and its example call. Topics fire on the calling thread.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Practices.CompositeUI.EventBroker;
 
 namespace Microsoft.Practices.CompositeUI
 {
@@ -11,11 +13,39 @@ namespace Microsoft.Practices.CompositeUI
     public class WorkItem
     {
         private ServiceCollection services = new ServiceCollection();
+        private WorkItemCollection workItems;
+
+        public WorkItem()
+        {
+            workItems = new WorkItemCollection(this);
+        }
 
         /// <summary>
         /// The work item that this one was added under, or null for the root.
         /// </summary>
-        public WorkItem Parent { get; private set; }
+        public WorkItem Parent { get; internal set; }
+
+        /// <summary>
+        /// The work items added under this one.
+        /// </summary>
+        public WorkItemCollection WorkItems
+        {
+            get
+            {
+                return workItems;
+            }
+        }
+
+        /// <summary>
+        /// The topics that this work item and those under it subscribe to.
+        /// </summary>
+        public EventTopicCollection EventTopics
+        {
+            get
+            {
+                return new EventTopicCollection(this);
+            }
+        }
 
         /// <summary>
         /// The services that this work item offers.
@@ -25,6 +55,39 @@ namespace Microsoft.Practices.CompositeUI
             get
             {
                 return services;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Adds work items under their parent.
+    /// </summary>
+    public class WorkItemCollection
+    {
+        private WorkItem parent;
+        private List<WorkItem> children = new List<WorkItem>();
+
+        internal WorkItemCollection(WorkItem parent)
+        {
+            this.parent = parent;
+        }
+
+        /// <summary>
+        /// Creates a work item of type TWorkItem under the parent.
+        /// </summary>
+        public TWorkItem AddNew<TWorkItem>() where TWorkItem : WorkItem, new()
+        {
+            TWorkItem workItem = new TWorkItem();
+            workItem.Parent = parent;
+            children.Add(workItem);
+            return workItem;
+        }
+
+        internal IList<WorkItem> Children
+        {
+            get
+            {
+                return children;
             }
         }
     }
@@ -88,9 +151,83 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
         }
 
         /// <summary>
+        /// The topic that the method is called for.
+        /// </summary>
+        public string Topic
+        {
+            get
+            {
+                return topic;
+            }
+        }
+
+        /// <summary>
         /// The thread to call the method on.
         /// </summary>
         public ThreadOption Thread { get; set; }
+    }
+
+    /// <summary>
+    /// The topics of a work item, by name.
+    /// </summary>
+    public class EventTopicCollection
+    {
+        private WorkItem workItem;
+
+        internal EventTopicCollection(WorkItem workItem)
+        {
+            this.workItem = workItem;
+        }
+
+        public EventTopic this[string topic]
+        {
+            get
+            {
+                return new EventTopic(workItem, topic);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A topic that calls its subscribers when it is fired.
+    /// </summary>
+    public class EventTopic
+    {
+        private WorkItem workItem;
+        private string topic;
+
+        internal EventTopic(WorkItem workItem, string topic)
+        {
+            this.workItem = workItem;
+            this.topic = topic;
+        }
+
+        /// <summary>
+        /// Calls each method subscribed to the topic, of the work item and of those under it,
+        /// with (sender, e) on the calling thread.
+        /// </summary>
+        public void Fire(object sender, EventArgs e)
+        {
+            Fire(workItem, sender, e);
+        }
+
+        private void Fire(WorkItem subscriber, object sender, EventArgs e)
+        {
+            foreach (MethodInfo method in subscriber.GetType().GetMethods())
+            {
+                foreach (EventSubscriptionAttribute subscription in method.GetCustomAttributes(typeof(EventSubscriptionAttribute), true))
+                {
+                    if (subscription.Topic == topic)
+                    {
+                        method.Invoke(subscriber, new object[] { sender, e });
+                    }
+                }
+            }
+            foreach (WorkItem child in subscriber.WorkItems.Children)
+            {
+                Fire(child, sender, e);
+            }
+        }
     }
 }
 
