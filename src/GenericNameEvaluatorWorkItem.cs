@@ -92,9 +92,10 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
                 DataProviderFactory factory = new DataProviderFactory();
 
                 dataProvider = factory.Create(dataProviderName);
-                // A provider that fails to initialize is dropped and not disposed.
+                // A provider that fails to initialize is disposed and dropped.
                 if (!dataProvider.Initialize(args.SessionInfo, refreshRate))
                 {
+                    dataProvider.Dispose();
                     dataProvider = null;
                 }
             }
