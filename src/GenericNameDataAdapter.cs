@@ -274,24 +274,22 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
         private static string GetItemFromFunction(string item, out bool isCurrentData)
         {
             string result = item.Trim();
-            // The names are swapped. This variable matches @InitialData, and the other matches
-            // @CurrentData. The flag below follows the pattern, not the name. Lazy matching stops
-            // at the first ')', so "@CurrentData(A)" gives "A".
-            string currentDataFunctionRegx = @"(@InitialData\()(.*?)(\))";
-            string initialDataFunctionRegx = @"(@CurrentData\()(.*?)(\))";
+            // Lazy matching stops at the first ')', so "@CurrentData(A)" gives "A".
+            string initialDataFunctionRegx = @"(@InitialData\()(.*?)(\))";
+            string currentDataFunctionRegx = @"(@CurrentData\()(.*?)(\))";
 
             isCurrentData = false;
 
             // Matching runs on the untrimmed input, and the function may appear anywhere in the
             // string. @InitialData is tried first.
-            Match match = Regex.Match(item, currentDataFunctionRegx);
+            Match match = Regex.Match(item, initialDataFunctionRegx);
             if (match.Success)
             {
                 result = match.Groups[2].Value.Trim();
             }
             else
             {
-                match = Regex.Match(item, initialDataFunctionRegx);
+                match = Regex.Match(item, currentDataFunctionRegx);
                 if (match.Success)
                 {
                     result = match.Groups[2].Value.Trim();
