@@ -206,7 +206,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
         private void UpdateDataValues(IList<string> dataItems, Dictionary<string, string> result, Dictionary<object, DataItemValue> valuesFromSource, Dictionary<string, DataItemInfo> dataItemDictionary)
         {
             DataItemInfo dataItemInfo;
-            string dataItemWihtoutFunction;
+            string dataItemWithoutFunction;
             DataItemValue value;
             string strValue;
             lock (currentDataItemValues)
@@ -216,14 +216,14 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
                 {
                     // PrepareForSubscription added every input string, so this lookup cannot miss.
                     dataItemInfo = dataItemDictionary[dataItem];
-                    dataItemWihtoutFunction = dataItemInfo.dataItem;
+                    dataItemWithoutFunction = dataItemInfo.dataItem;
 
                     // Get value from source
                     value = null;
                     strValue = null;
                     // The lookup passes a string into an object-keyed dictionary. It matches only
                     // if the provider's keys compare equal to these strings.
-                    if ((valuesFromSource.TryGetValue(dataItemWihtoutFunction, out value))
+                    if ((valuesFromSource.TryGetValue(dataItemWithoutFunction, out value))
                         && (value != null)
                         && (value.DataValue != null))
                     {
@@ -234,7 +234,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
                     // if current data then cache it
                     if (dataItemInfo.isCurrentData)
                     {
-                        currentDataItemValues[dataItemWihtoutFunction] = strValue;
+                        currentDataItemValues[dataItemWithoutFunction] = strValue;
                     }
                 }
             }

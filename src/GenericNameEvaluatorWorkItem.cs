@@ -112,9 +112,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
         /// </summary>
         private uint GetRefreshRate(Panel panel)
         {
-            double refResfreshRate = GraphicProperties.GetRefreshRate(panel);
+            double graphicRefreshRate = GraphicProperties.GetRefreshRate(panel);
             //Convert it to unit
-            return Convert.ToUInt32(refResfreshRate * refreshRateMultiplier);
+            return Convert.ToUInt32(graphicRefreshRate * refreshRateMultiplier);
         }
 
         /// <summary>
