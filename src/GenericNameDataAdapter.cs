@@ -303,7 +303,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
 
         private void ValidateObjectState()
         {
-            // If _dataProvider is null then it is disposed.
+            // If dataProvider is null then it is disposed.
             if (dataProvider == null)
             {
                 throw new ObjectDisposedException(ToString());

@@ -63,7 +63,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.GenericNameEvaluato
             {
                 if (child is DataLinkComponent)
                 {
-                    provider = ((child as DataLinkComponent)).DataProvider;
+                    provider = (child as DataLinkComponent).DataProvider;
                     break;
                 }
             }
